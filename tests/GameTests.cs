@@ -49,6 +49,11 @@ namespace RetroRacer.Tests
         static object Get(object o, string name) => o.GetType().GetField(name, All).GetValue(o);
         static void Set(object o, string name, object value) => o.GetType().GetField(name, All).SetValue(o, value);
         static object Call(object o, string name) => o.GetType().GetMethod(name, All).Invoke(o, null);
+        static (Func<Player, Player>, Player)[] EachCarWithItsTrackUpdate(Game1 g)
+        {
+            Track track = (Track)Get(g, "trackOne");
+            return new (Func<Player, Player>, Player)[] { (track.UpdatePlayerOne, (Player)Get(g, "playerOne")), (track.UpdatePlayerTwo, (Player)Get(g, "playerTwo")) };
+        }
         static GameTime At(double ms) => new GameTime(TimeSpan.FromMilliseconds(ms), TimeSpan.FromMilliseconds(101));
 
         [Fact]
@@ -136,10 +141,8 @@ namespace RetroRacer.Tests
         {
             Run(g =>
             {
-                Track track = (Track)Get(g, "trackOne");
-                foreach ((Func<Player, Player> update, string name) in new (Func<Player, Player>, string)[] { (track.UpdatePlayerOne, "playerOne"), (track.UpdatePlayerTwo, "playerTwo") })
+                foreach ((Func<Player, Player> update, Player car) in EachCarWithItsTrackUpdate(g))
                 {
-                    Player car = (Player)Get(g, name);
                     car.Position = new Vector2(10, 10);
                     update(car);
                     Assert.Equal(1, car.CarMaxSpeed);
@@ -161,11 +164,9 @@ namespace RetroRacer.Tests
         {
             Run(g =>
             {
-                Track track = (Track)Get(g, "trackOne");
                 Vector2 checkOne = new Vector2(580, 127), checkTwo = new Vector2(80, 167), finish = new Vector2(301, 420);
-                foreach ((Func<Player, Player> update, string name) in new (Func<Player, Player>, string)[] { (track.UpdatePlayerOne, "playerOne"), (track.UpdatePlayerTwo, "playerTwo") })
+                foreach ((Func<Player, Player> update, Player car) in EachCarWithItsTrackUpdate(g))
                 {
-                    Player car = (Player)Get(g, name);
                     foreach (Vector2 spot in new[] { finish, checkTwo, finish, checkOne, checkTwo })
                     {
                         car.Position = spot;
