@@ -210,19 +210,19 @@ namespace RetroRacer {
 		// Convert vector x,l for bounce to values between 0 -> 1
 		public Vector2 CollisionVectorToOne( Vector2 bounceVector ) {
 			// Callers pass two non-negative distances, and the result shares out a total of 1
-			// between the axes. For (3, 1), Y becomes 1/3, X takes that 1/3 and Y becomes 2/3,
-			// giving (0.333, 0.667). For (0, 5) the result is (1, 0). Equal distances, including
-			// (0, 0), give (1, 0.5).
+			// between the axes in proportion to them, so the larger axis gets the larger share.
+			// For (3, 1) the result is (0.75, 0.25). For (0, 5) the result is (0, 1). Equal
+			// distances, including (0, 0), give (1, 0.5).
 			if( bounceVector.X > bounceVector.Y ) {
 				bounceVector.Y = bounceVector.Y / bounceVector.X;
 				bounceVector.X = 1;
-				bounceVector.X = bounceVector.Y;
+				bounceVector.X = 1 / (1 + bounceVector.Y);
 				bounceVector.Y = 1 - bounceVector.X;
 			}
 			else if( bounceVector.X < bounceVector.Y ) {
 				bounceVector.X = bounceVector.X / bounceVector.Y;
 				bounceVector.Y = 1;
-				bounceVector.Y = bounceVector.X;
+				bounceVector.Y = 1 / (1 + bounceVector.X);
 				bounceVector.X = 1 - bounceVector.Y;
 			}
 			else {

@@ -394,6 +394,10 @@ namespace RetroRacer
                             if (CarSpeed > 0)
                                 CarSpeed -= consAcceleration;
 
+                            // Slow down the car if it's on dirt, and not on road.
+                            if (CarSpeed > 0 && bIsOnDirt)
+                                CarSpeed -= consAcceleration;
+
                             //Don't allow the CarSpeed to go lower than 0
                             if (CarSpeed < 0)
                                 CarSpeed = 0;

@@ -188,19 +188,20 @@ namespace RetroRacer.Tests
         {
             Run(g =>
             {
-                Assert.Equal(new Vector2(1 / 3f, 1 - 1 / 3f), g.CollisionVectorToOne(new Vector2(3, 1)));
-                Assert.Equal(new Vector2(1, 0), g.CollisionVectorToOne(new Vector2(0, 5)));
+                // Side by side the horizontal push is the larger one, one above the other the vertical.
+                Assert.Equal(new Vector2(2 / 3f, 1 - 2 / 3f), g.CollisionVectorToOne(new Vector2(4, 2)));
+                Assert.Equal(new Vector2(0, 1), g.CollisionVectorToOne(new Vector2(0, 5)));
                 Assert.Equal(new Vector2(1, 0.5f), g.CollisionVectorToOne(new Vector2(2, 2)));
 
                 Player one = (Player)Get(g, "playerOne"), two = (Player)Get(g, "playerTwo");
                 one.Position = new Vector2(100, 100);
-                two.Position = new Vector2(103, 101);
+                two.Position = new Vector2(104, 102);
                 one.Update(At(0));
                 two.Update(At(0));
                 g.CarCollisionDetection();
                 Assert.True(one.bIsBouncing && two.bIsBouncing);
-                Assert.Equal(new Vector2(-1 / 3f, -(1 - 1 / 3f)), one.bounceVector);
-                Assert.Equal(new Vector2(1 / 3f, 1 - 1 / 3f), two.bounceVector);
+                Assert.Equal(new Vector2(-2 / 3f, -(1 - 2 / 3f)), one.bounceVector);
+                Assert.Equal(new Vector2(2 / 3f, 1 - 2 / 3f), two.bounceVector);
 
                 two.Position = new Vector2(200, 200);
                 two.Update(At(0));
