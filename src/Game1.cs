@@ -215,13 +215,11 @@ namespace RetroRacer {
 			// distances, including (0, 0), give (1, 0.5).
 			if( bounceVector.X > bounceVector.Y ) {
 				bounceVector.Y = bounceVector.Y / bounceVector.X;
-				bounceVector.X = 1;
 				bounceVector.X = 1 / (1 + bounceVector.Y);
 				bounceVector.Y = 1 - bounceVector.X;
 			}
 			else if( bounceVector.X < bounceVector.Y ) {
 				bounceVector.X = bounceVector.X / bounceVector.Y;
-				bounceVector.Y = 1;
 				bounceVector.Y = 1 / (1 + bounceVector.X);
 				bounceVector.X = 1 - bounceVector.Y;
 			}
