@@ -20,7 +20,7 @@ namespace RetroRacer {
 		Player playerTwo;
 		Track trackOne;
 		SoundEffect sfxGameOver;
-		bool bPlayedGameOver;
+		bool bPlayGameOver;
 		KeyboardState keyState;
 		bool bPause;
 		SpriteFont gameFont;
@@ -64,7 +64,7 @@ namespace RetroRacer {
 			// Init game is paused
 			bPause = false;
 			// True means the game-over sound has not yet been played for this race.
-			bPlayedGameOver = true;
+			bPlayGameOver = true;
 
 			base.Initialize();
 		}
@@ -296,11 +296,11 @@ namespace RetroRacer {
 					playerTwo.bRaceStart = false;
 					bPause = true;
 
-					// bPlayedGameOver is true while the sound is still owed. It is cleared after
+					// bPlayGameOver is true while the sound is still owed. It is cleared after
 					// one play and set again on restart.
-					if( bPlayedGameOver ) {
+					if( bPlayGameOver ) {
 						sfxGameOver.Play( 1.0f, 0.0f, 0.0f );
-						bPlayedGameOver = false;
+						bPlayGameOver = false;
 					}
 				}
 				else if( playerTwo.iCurrentLap == 4 || playerOne.bIsDead ) { // playerTwo is the Winner
@@ -309,9 +309,9 @@ namespace RetroRacer {
 					playerTwo.bRaceStart = false;
 					bPause = true;
 
-					if( bPlayedGameOver ) {
+					if( bPlayGameOver ) {
 						sfxGameOver.Play();
-						bPlayedGameOver = false;
+						bPlayGameOver = false;
 					}
 				}
 			}
@@ -341,12 +341,12 @@ namespace RetroRacer {
 					playerTwo.bPassedCheckTwo = false;
 					// These flags are set to true so the track can play the explosion sound again
 					// in the next race.
-					trackOne.bPlayedExplosionOne = true;
-					trackOne.bPlayedExplosionTwo = true;
+					trackOne.bPlayExplosionOne = true;
+					trackOne.bPlayExplosionTwo = true;
 					// Restart skips the title screen and goes straight into the countdown by
 					// raising both the countdown flag and bStart.
 					bCountdownActive = true;
-					bPlayedGameOver = true;
+					bPlayGameOver = true;
 					titleScreen.bStart = true;
 					bPause = false;
 				}

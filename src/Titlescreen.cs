@@ -37,7 +37,7 @@ namespace RetroRacer
 
         //Theme song for the titlescreen.
         SoundEffect sfxTheme;
-        bool bPlayedTheme;
+        bool bPlayTheme;
 
 
         public void Initialize()
@@ -50,8 +50,8 @@ namespace RetroRacer
             UpdateTime = TimeSpan.FromMilliseconds(500); 
             LastUpdateTime = TimeSpan.FromSeconds(0);
             // Set true here so Update plays the theme on its first visible frame and then clears
-            // it; the name reads the opposite way.
-            bPlayedTheme = true;
+            // it.
+            bPlayTheme = true;
         }
 
         //Loading all the "content" (textures and theme song)
@@ -71,12 +71,12 @@ namespace RetroRacer
             if (bVisible == true)
             {
                 //Play track once
-                if (bPlayedTheme)
+                if (bPlayTheme)
                 {
                     // Half volume, normal pitch, centred pan; fire-and-forget, so the theme is
                     // never stopped when the race starts.
                     sfxTheme.Play(0.5f, 0.0f, 0.0f);
-                    bPlayedTheme = false;
+                    bPlayTheme = false;
                 }
                 
                 //Check for keyboard state

@@ -31,8 +31,8 @@ namespace RetroRacer
 
         //Sounds only to be played once.
         public bool bActive;
-        public bool bPlayedExplosionOne;
-        public bool bPlayedExplosionTwo;
+        public bool bPlayExplosionOne;
+        public bool bPlayExplosionTwo;
         
         
         public void Initialize()
@@ -45,8 +45,8 @@ namespace RetroRacer
 
             // Each flag allows one explosion sound per player and is never set back to true in
             // this class.
-            bPlayedExplosionOne = true;
-            bPlayedExplosionTwo = true;
+            bPlayExplosionOne = true;
+            bPlayExplosionTwo = true;
         }
 
         //Load hitmap, visible track, checkpoint texture and explosion sound
@@ -89,10 +89,10 @@ namespace RetroRacer
                     playerOne.bIsDead = true;
 
                     //Play explosion
-                    if (bPlayedExplosionOne)
+                    if (bPlayExplosionOne)
                     {
                         sfxExplosion.Play(0.2f, 0.0f, 0.0f);
-                        bPlayedExplosionOne = false;
+                        bPlayExplosionOne = false;
                     }
                 }
                 else if (detectedColor == Color.Yellow)
@@ -162,10 +162,10 @@ namespace RetroRacer
                     playerTwo.bIsDead = true;
 
                     //Play Explosion.
-                    if (bPlayedExplosionTwo)
+                    if (bPlayExplosionTwo)
                     {
                         sfxExplosion.Play(0.2f, 0.0f, 0.0f);
-                        bPlayedExplosionTwo = false;
+                        bPlayExplosionTwo = false;
                     }
                 }
                 else if (detectedColor == Color.Yellow)
